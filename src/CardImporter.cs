@@ -271,6 +271,41 @@ namespace ObeliskialContentCompat
             return card;
         }
 
+        // Applied once after all files are in, since a link may point into a later file; then
+        // both tables are cleared. A target that resolves to no live card is skipped as failed.
+        internal static void ApplyPendingLinks()
+        {
+            CardDataNew[] live = Resources.FindObjectsOfTypeAll<CardDataNew>();
+            foreach (KeyValuePair<string, string> link in PendingRareLinks)
+            {
+                CardDataNew rare = FindCard(live, link.Value);
+                if (rare == null) { failed++; continue; }
+                SetRaw(GetNested<UpgradeData>(FindCard(live, link.Key), "upgrade"), "upgradesToRare", rare);
+            }
+            foreach (KeyValuePair<string, string[]> adds in PendingAddCardLists)
+            {
+                List<CardDataNew> list = new List<CardDataNew>();
+                foreach (string entry in adds.Value)
+                {
+                    // "all X" stands for every live card of class X, anything else for a card id.
+                    IEnumerable<CardDataNew> found = entry.StartsWith("all ", StringComparison.OrdinalIgnoreCase)
+                        ? live.Where(c => FieldIs(c, "cardClass", entry.Substring(4)))
+                        : live.Where(c => FieldIs(c, "id", entry)).Take(1);
+                    int before = list.Count;
+                    list.AddRange(found);
+                    if (list.Count == before) failed++;
+                }
+                SetRaw(GetNested<CardManagementData>(FindCard(live, adds.Key), "cardManagement"), "addCardList", list.ToArray());
+            }
+            PendingRareLinks.Clear();
+            PendingAddCardLists.Clear();
+        }
+
+        internal static CardDataNew FindCard(IEnumerable<CardDataNew> cards, string id)
+        {
+            return cards.FirstOrDefault(c => FieldIs(c, "id", id));
+        }
+
         internal static void Report(string label)
         {
             // The counters only grow; nothing shown resets them between reports.
@@ -635,6 +670,13 @@ namespace ObeliskialContentCompat
                 if (fi != null) return fi;
             }
             return null;
+        }
+
+        // Ids and class names match a card's field by their text, ignoring case.
+        static bool FieldIs(object target, string field, string text)
+        {
+            object value = FindField(target.GetType(), field)?.GetValue(target);
+            return value != null && string.Equals(value.ToString(), text, StringComparison.OrdinalIgnoreCase);
         }
 
         static void ClearStaleDescription(DescriptionData desc)

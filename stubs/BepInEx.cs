@@ -55,6 +55,11 @@ namespace BepInEx.Logging
             Log("Info", data);
         }
 
+        public void LogError(object data)
+        {
+            Log("Error", data);
+        }
+
         void Log(string level, object data)
         {
             Console.WriteLine($"[{level}: {SourceName}] {data}");

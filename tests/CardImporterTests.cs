@@ -111,14 +111,14 @@ namespace ObeliskialContentCompat.Tests
         [Fact]
         public void UnknownNamesAreSkippedAndCountedAsFailed()
         {
-            int failed = Counters.Read("failed");
+            int failed = TestHost.Read("failed");
 
             CardDataNew card = CardImporter.Import(JObject.Parse(
                 "{ 'ID': 'imp_bad', 'CardName': 'Bad', 'CardClass': 'Bogus', 'Aura': 'nosuch', 'Aura2': 'bleed' }"));
 
             Assert.Equal(default(CardClass), card.cardClass);
             Assert.Equal(bleed, Assert.Single(card.auras.auras).Aura);
-            Assert.Equal(failed + 2, Counters.Read("failed"));
+            Assert.Equal(failed + 2, TestHost.Read("failed"));
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using BepInEx;
 using BepInEx.Logging;
 using ObeliskialContentCompat;
 using Xunit;
@@ -10,8 +12,25 @@ using Xunit;
 
 namespace ObeliskialContentCompat.Tests
 {
-    internal static class Counters
+    // Does the host's part for the tests: a game folder, the plug-in's start, the console.
+    internal static class TestHost
     {
+        // Writes the files under a new game folder's BepInEx/plugins and starts the plug-in as
+        // the loader does; returns what it logged.
+        internal static string Start(params (string path, string text)[] files)
+        {
+            string plugins = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "BepInEx", "plugins");
+            Directory.CreateDirectory(plugins);
+            foreach ((string path, string text) in files)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(plugins, path)));
+                File.WriteAllText(Path.Combine(plugins, path), text);
+            }
+            Paths.PluginPath = plugins;
+            MethodInfo awake = typeof(Plugin).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic);
+            return Console(() => awake.Invoke(new Plugin(), null));
+        }
+
         // What the code writes to the console while it runs.
         internal static string Console(Action run)
         {
