@@ -615,10 +615,7 @@ namespace ObeliskialContentCompat
             // Only cards with a Sound key count. A clip is counted missing when GetAudio is unset
             // or returns null.
             if (!string.IsNullOrEmpty(soundKey)) { soundsTotal++; if (hit == null) soundsMissing++; }
-            if (!string.IsNullOrEmpty(soundKey) && hit == null &&
-                !string.IsNullOrEmpty(preKey) && pre == null && !string.Equals(preKey, soundKey, StringComparison.Ordinal) &&
-                !string.IsNullOrEmpty(preFemaleKey) && preFemale == null)
-                ApplySound(sd, hit, pre, preFemale);
+            ApplySound(sd, hit, pre, preFemale);
             // OC waits this many seconds before effects so the hit sound lands in time.
             float hitReworkDelay = Flt(j, "SoundHitReworkDelay");
             // The delay is written only when positive; zero or negative leaves the field

@@ -1,5 +1,6 @@
 using System.Linq;
 using Cards;
+using Cards.Data;
 using Enums;
 using UnityEngine;
 using Xunit;
@@ -55,6 +56,23 @@ namespace ObeliskialContentCompat.Tests
             Assert.Equal(failed + 2, TestHost.Read("failed"));
             Assert.Empty(CardImporter.PendingRareLinks);
             Assert.Empty(CardImporter.PendingAddCardLists);
+        }
+
+        [Fact]
+        public void LoadedClipsFillTheSoundSlotsAndMissingOnesCountAsUnresolved()
+        {
+            AudioClip swing = new AudioClip { name = "snd_swing" }, female = new AudioClip { name = "snd_female" };
+            int unresolved = TestHost.Read("unresolved");
+
+            TestHost.Start(("Sounds_Cards.json", @"[
+                { 'ID': 'snd_hit', 'CardName': 'Hit', 'Sound': 'SND_SWING', 'SoundPreActionFemale': 'snd_female' },
+                { 'ID': 'snd_mute', 'CardName': 'Mute', 'Sound': 'snd_nowhere' }]"));
+
+            SoundData hit = LiveCard("snd_hit").sounds;
+            Assert.Equal(new[] { swing, swing, swing, swing, female },
+                new[] { hit.sound, hit.soundHitRework, hit.soundPreAction, hit.soundReleaseRework, hit.soundPreActionFemale });
+            Assert.Null(LiveCard("snd_mute").sounds.sound);
+            Assert.Equal(unresolved + 1, TestHost.Read("unresolved"));
         }
     }
 }
