@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -814,7 +815,7 @@ namespace ObeliskialContentCompat
         /// Token text must parse as a whole int. For example, 2.5 falls back to the default.
         /// </summary>
         static int Int(JObject j, string k, int def = 0) { return j[k] != null && int.TryParse(j[k].ToString(), out int v) ? v : def; }
-        static float Flt(JObject j, string k, float def = 0f) { return j[k] != null && float.TryParse(j[k].ToString(), out float v) ? v : def; }
+        static float Flt(JObject j, string k, float def = 0f) { return j[k] != null && float.TryParse(Convert.ToString(j[k], CultureInfo.InvariantCulture), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float v) ? v : def; }
         static bool Bool(JObject j, string k, bool def = false) { return j[k] != null && bool.TryParse(j[k].ToString(), out bool v) ? v : def; }
         static string[] Arr(JObject j, string k)
         {

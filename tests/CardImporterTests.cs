@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Cards;
 using Cards.Data;
@@ -64,6 +65,19 @@ namespace ObeliskialContentCompat.Tests
             Assert.Empty(existing.description.descriptionArgs);
             Assert.Same(keyNotes, existing.description.keyNotes);
             Assert.Empty(keyNotes);
+
+            // Fractions are read with a dot, whatever the machine's culture.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                card = CardImporter.Import(JObject.Parse("{ 'ID': 'imp_de', 'CardName': 'De', 'SelfKillHiddenSeconds': 1.5, 'FluffPercent': '2.5' }"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal((1.5f, 2.5f), (card.selfKillHiddenSeconds, card.description.fluffPercent));
         }
 
         [Fact]
