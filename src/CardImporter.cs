@@ -350,7 +350,7 @@ namespace ObeliskialContentCompat
                 IgnoreBlock = Bool(j, ignoreKey)
             };
             SpecialValueData spec = BuildSpecialValue(j, sv1, sv2, svg, mod1, mod2, "SpecialAuraCurseName1", "SpecialAuraCurseName2", "SpecialAuraCurseNameGlobal");
-            if (spec != null) ((EffectData)dd).SpecialValue = spec;
+            if (spec != null) dd.SpecialValue = spec;
             list.Add(dd);
         }
 
@@ -421,7 +421,7 @@ namespace ObeliskialContentCompat
             {
                 SpecialValueData spec = BuildSpecialValue(j, sv1, sv2, svg, "SpecialValueModifier1", "SpecialValueModifier2",
                     "SpecialAuraCurseName1", "SpecialAuraCurseName2", "SpecialAuraCurseNameGlobal");
-                if (spec != null) ((EffectData)aeff).SpecialValue = spec;
+                if (spec != null) aeff.SpecialValue = spec;
             }
             list.Add(aeff);
         }
@@ -451,7 +451,7 @@ namespace ObeliskialContentCompat
             {
                 SpecialValueData spec = BuildSpecialValue(j, sv1, sv2, svg, "SpecialValueModifier1", "SpecialValueModifier2",
                     "SpecialAuraCurseName1", "SpecialAuraCurseName2", "SpecialAuraCurseNameGlobal");
-                if (spec != null) ((EffectData)ceff).SpecialValue = spec;
+                if (spec != null) ceff.SpecialValue = spec;
             }
             list.Add(ceff);
         }
@@ -469,19 +469,19 @@ namespace ObeliskialContentCompat
             if (heal != 0)
             {
                 HealEffectData he = new HealEffectData { Heal = heal, HealType = HealType.Flat, HealTarget = HealTarget.Hero };
-                ((EffectData)he).SpecialValue = sv;
+                he.SpecialValue = sv;
                 effects.Add(he);
             }
             if (healSelf != 0)
             {
                 HealEffectData he = new HealEffectData { Heal = healSelf, HealType = HealType.Flat, HealTarget = HealTarget.Self };
-                ((EffectData)he).SpecialValue = svSelf;
+                he.SpecialValue = svSelf;
                 effects.Add(he);
             }
             if (healSides != 0)
             {
                 HealEffectData he = new HealEffectData { Heal = healSides, HealType = HealType.Flat, HealTarget = HealTarget.Sides };
-                ((EffectData)he).SpecialValue = sv;
+                he.SpecialValue = sv;
                 effects.Add(he);
             }
             if (newCard)
