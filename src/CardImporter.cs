@@ -570,13 +570,10 @@ namespace ObeliskialContentCompat
             SpecialValueData sv = LegacySpecialValue(j, "UseCardSpecialValueGlobal", true);
             if (sv == null)
             {
-                string svKey = "SpecialValueGlobal";
-                string sv2Key = "SpecialValueModifierGlobal";
-                string sv3Key = "SpecialAuraCurseNameGlobal";
-                string svName = Str(j, svKey);
-                float mod = Flt(j, sv2Key);
+                string svName = Str(j, "SpecialValueGlobal");
+                float mod = Flt(j, "SpecialValueModifierGlobal");
                 CardSpecialValueType type = ParseEnum<CardSpecialValueType>(svName) ?? CardSpecialValueType.None;
-                AuraCurseData ac = GetAuraCurse != null ? GetAuraCurse(Str(j, sv3Key)) : null;
+                AuraCurseData ac = GetAuraCurse != null ? GetAuraCurse(Str(j, "SpecialAuraCurseNameGlobal")) : null;
                 if (type != CardSpecialValueType.None || ac != null || mod != 0f)
                     sv = new SpecialValueData(ac, type, mod, SpecialValueData.OperationType.Addition, true);
             }
