@@ -701,14 +701,7 @@ namespace ObeliskialContentCompat
             if (target == null || value == null) return;
             FieldInfo fi = FindField(target.GetType(), field);
             if (fi == null) return;
-            if (!fi.FieldType.IsInstanceOfType(value))
-            {
-                if (fi.FieldType.IsEnum)
-                {
-                    return;
-                }
-                return;
-            }
+            if (!fi.FieldType.IsInstanceOfType(value)) return;
             fi.SetValue(target, value);
             mapped++;
         }
